@@ -421,7 +421,11 @@ namespace UnityEngine
                 body.force = Vector3.zero;
                 body.transform.position += body.velocity * Time.deltaTime;
                 Collider own = body.GetComponent<Collider>();
-                foreach (Collider other in own == null ? new List<Collider>() : colliders)
+                if (own == null)
+                {
+                    continue;
+                }
+                foreach (Collider other in colliders)
                 {
                     bool before = touching.Contains((own, other));
                     if (other == own || !own.Overlaps(other))
