@@ -245,6 +245,15 @@ public class GameTests
         Frames(20);
         Assert.Equal(0, bat.eulerAngles.y);
         Assert.Equal(-90, hinge.spring.targetPosition);
+
+        // At its default Speed of 1 the bunt still turns the bat 90 degrees.
+        Transform slowBat = new GameObject("Bat").AddComponent<BatController>().transform;
+        Input.held.Add("space");
+        Frames(100);
+        Assert.Equal(-90, slowBat.eulerAngles.y);
+        Input.held.Clear();
+        Frames(100);
+        Assert.Equal(0, slowBat.eulerAngles.y);
     }
 
     [Fact]

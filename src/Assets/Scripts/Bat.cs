@@ -61,7 +61,7 @@ public class BatController : MonoBehaviour
     {
         for (int turn = 0; turn < 90 / Speed; turn++)
         {
-            transform.Rotate(0, -10.0f, 0);
+            transform.Rotate(0, -Speed, 0);
             yield return new WaitForSeconds(0.0001f);
         }
     }
@@ -70,7 +70,7 @@ public class BatController : MonoBehaviour
     {
         for (int turn = 0; turn < 90 / Speed; turn++)
         {
-            transform.Rotate(0, 10.0f, 0);
+            transform.Rotate(0, Speed, 0);
             yield return new WaitForSeconds(0.0001f);
         }
     }
